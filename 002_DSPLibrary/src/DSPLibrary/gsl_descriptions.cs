@@ -44,7 +44,7 @@ namespace DSPLibrary
                 }
                 else
                 {
-                    StreamReader reader = new StreamReader(s);
+                    using StreamReader reader = new StreamReader(s);
                     return TinyJson.JSONParser.FromJson<Dictionary<string, string>>(reader.ReadToEnd());
                 }
             }
@@ -60,7 +60,7 @@ namespace DSPLibrary
                 }
                 else
                 {
-                    StreamReader reader = new StreamReader(s);
+                    using StreamReader reader = new StreamReader(s);
                     return TinyJson.JSONParser.FromJson<Dictionary<string, string>>(reader.ReadToEnd());
                 }
             }
