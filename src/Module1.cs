@@ -14,10 +14,10 @@ internal partial class Module1
     internal static int uninitialized;
 
     [FixedAddressValueType]
-    internal static b.Progress initializedVtables;
+    internal static CrtImplementationDetails.Progress initializedVtables;
 
     [FixedAddressValueType]
-    internal static b.Progress initializedNative;
+    internal static CrtImplementationDetails.Progress initializedNative;
 
     [FixedAddressValueType]
     internal static int initialized;
@@ -26,10 +26,10 @@ internal partial class Module1
     internal static bool isDefaultDomain;
 
     [FixedAddressValueType]
-    internal static b.Progress initializedPerProcess;
+    internal static CrtImplementationDetails.Progress initializedPerProcess;
 
     [FixedAddressValueType]
-    internal static b.Progress initializedPerAppDomain;
+    internal static CrtImplementationDetails.Progress initializedPerAppDomain;
 
     [FixedAddressValueType]
     internal static unsafe delegate*<void>* __onexitend_app_domain;
@@ -76,7 +76,7 @@ internal partial class Module1
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int butter_ap_zp(int p0, double p1, a.q* p2, int* p3, a.q* p4, int* p5);
+    internal static extern unsafe int butter_ap_zp(int p0, double p1, complex_t* p2, int* p3, complex_t* p4, int* p5);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
@@ -84,7 +84,7 @@ internal partial class Module1
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int fft_cmplx(a.q* p0, int p1, fft_t* p2, a.q* p3);
+    internal static extern unsafe int fft_cmplx(complex_t* p0, int p1, fft_t* p2, complex_t* p3);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
@@ -92,7 +92,7 @@ internal partial class Module1
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int goertzel_cmplx(a.q* p0, int p1, int* p2, int p3, a.q* p4);
+    internal static extern unsafe int goertzel_cmplx(complex_t* p0, int p1, int* p2, int p3, complex_t* p4);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
@@ -100,7 +100,7 @@ internal partial class Module1
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int cheby1_ap_zp(int p0, double p1, a.q* p2, int* p3, a.q* p4, int* p5);
+    internal static extern unsafe int cheby1_ap_zp(int p0, double p1, complex_t* p2, int* p3, complex_t* p4, int* p5);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
@@ -108,15 +108,15 @@ internal partial class Module1
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int cheby2_ap_zp(int p0, double p1, a.q* p2, int* p3, a.q* p4, int* p5);
+    internal static extern unsafe int cheby2_ap_zp(int p0, double p1, complex_t* p2, int* p3, complex_t* p4, int* p5);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int idft_cmplx(a.q* p0, int p1, a.q* p2);
+    internal static extern unsafe int idft_cmplx(complex_t* p0, int p1, complex_t* p2);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int ifft_cmplx(a.q* p0, int p1, fft_t* p2, a.q* p3);
+    internal static extern unsafe int ifft_cmplx(complex_t* p0, int p1, fft_t* p2, complex_t* p3);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
@@ -124,19 +124,19 @@ internal partial class Module1
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int conv_cmplx(a.q* p0, int p1, a.q* p2, int p3, a.q* p4);
+    internal static extern unsafe int conv_cmplx(complex_t* p0, int p1, complex_t* p2, int p3, complex_t* p4);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int decimate_cmplx(a.q* p0, int p1, int p2, a.q* p3, int* p4);
+    internal static extern unsafe int decimate_cmplx(complex_t* p0, int p1, int p2, complex_t* p3, int* p4);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int dft_cmplx(a.q* p0, int p1, a.q* p2);
+    internal static extern unsafe int dft_cmplx(complex_t* p0, int p1, complex_t* p2);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int dft(double* p0, int p1, a.q* p2);
+    internal static extern unsafe int dft(double* p0, int p1, complex_t* p2);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
@@ -144,7 +144,7 @@ internal partial class Module1
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int ellip_ap_zp(int p0, double p1, double p2, a.q* p3, int* p4, a.q* p5, int* p6);
+    internal static extern unsafe int ellip_ap_zp(int p0, double p1, double p2, complex_t* p3, int* p4, complex_t* p5, int* p6);
 
     [DllImport("", ExactSpelling = false, EntryPoint = "", PreserveSig = true, CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -161,11 +161,11 @@ internal partial class Module1
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int fourier_series_dec(double* p0, double* p1, int p2, double p3, int p4, double* p5, a.q* p6);
+    internal static extern unsafe int fourier_series_dec(double* p0, double* p1, int p2, double p3, int p4, double* p5, complex_t* p6);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int fft(double* p0, int p1, fft_t* p2, a.q* p3);
+    internal static extern unsafe int fft(double* p0, int p1, fft_t* p2, complex_t* p3);
 
     [DllImport("", ExactSpelling = false, EntryPoint = "", PreserveSig = true, CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -236,23 +236,23 @@ internal partial class Module1
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int flipip_cmplx(a.q* p0, int p1);
+    internal static extern unsafe int flipip_cmplx(complex_t* p0, int p1);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int freqs(double* p0, double* p1, int p2, double* p3, int p4, a.q* p5);
+    internal static extern unsafe int freqs(double* p0, double* p1, int p2, double* p3, int p4, complex_t* p5);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int freqz(double* p0, double* p1, int p2, double* p3, int p4, a.q* p5);
+    internal static extern unsafe int freqz(double* p0, double* p1, int p2, double* p3, int p4, complex_t* p5);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int fourier_series_rec(double* p0, a.q* p1, int p2, double* p3, int p4, a.q* p5);
+    internal static extern unsafe int fourier_series_rec(double* p0, complex_t* p1, int p2, double* p3, int p4, complex_t* p5);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int goertzel(double* p0, int p1, int* p2, int p3, a.q* p4);
+    internal static extern unsafe int goertzel(double* p0, int p1, int* p2, int p3, complex_t* p4);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
@@ -406,28 +406,28 @@ internal partial class Module1
     {
         // The first eight bytes of the container hold its storage pointer; a zero pointer means
         // nothing was allocated and nothing is released.
-        ulong num = *(ulong*)self;
-        if (num != 0L)
+        ulong storage = *(ulong*)self;
+        if (storage != 0L)
         {
-            OperatorDelete((void*)num);
+            OperatorDelete((void*)storage);
         }
     }
 
     internal static unsafe void ReleaseStorage(std.p* self)
     {
-        ulong num = *(ulong*)self;
-        if (num != 0L)
+        ulong storage = *(ulong*)self;
+        if (storage != 0L)
         {
-            OperatorDelete((void*)num);
+            OperatorDelete((void*)storage);
         }
     }
 
     internal static unsafe void ReleaseStorage(std.r* self)
     {
-        ulong num = *(ulong*)self;
-        if (num != 0L)
+        ulong storage = *(ulong*)self;
+        if (storage != 0L)
         {
-            OperatorDelete((void*)num);
+            OperatorDelete((void*)storage);
         }
     }
 
@@ -439,24 +439,25 @@ internal partial class Module1
     internal static unsafe std.ad* Allocate(std.ag* self, ulong _Count)
     {
         // The element size is 72 bytes, so this bound keeps _Count * 72 from overflowing a 64-bit
-        // size; larger counts go to ia() before any multiplication.
+        // size; larger counts go to ThrowLengthError() before any multiplication.
         if (_Count > 256204778801521550uL)
         {
-            ia();
+            ThrowLengthError();
         }
         // Byte size of the request; for example 3 elements need 216 bytes and 60 elements need
         // 4320 bytes.
-        ulong num = _Count * 72;
+        ulong size = _Count * 72;
         void* result;
-        // Requests of 4096 bytes or more go through ib, while smaller non-zero requests use plain
-        // operator new, so a matching release must use the same path for the same size class.
-        if (num >= 4096)
+        // Requests of 4096 bytes or more go through AllocateLargeBlock, while smaller non-zero
+        // requests use plain operator new, so a matching release must use the same path for the
+        // same size class.
+        if (size >= 4096)
         {
-            result = (void*)ib(num);
+            result = (void*)AllocateLargeBlock(size);
         }
-        else if (num != 0L)
+        else if (size != 0L)
         {
-            result = @new(num);
+            result = @new(size);
         }
         else
         {
@@ -485,7 +486,7 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe void DestroyCharBuffer(msclr.interop.details.bh* self)
+    internal static unsafe void DestroyCharBuffer(msclr.interop.details.char_buffer* self)
     {
         // Unlike ReleaseStorage, this releases the stored pointer without a zero check.
         OperatorDelete((void*)(*(ulong*)self));
@@ -500,22 +501,22 @@ internal partial class Module1
 
     internal static void ThrowNestedModuleLoadException(Exception innerException, Exception nestedException)
     {
-        throw new b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+        throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
     }
 
     internal static void ThrowModuleLoadException(string errorMessage)
     {
-        throw new b.ModuleLoadException(errorMessage);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage);
     }
 
     internal static void ThrowModuleLoadException(string errorMessage, Exception innerException)
     {
-        throw new b.ModuleLoadException(errorMessage, innerException);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
     }
 
     internal static void RegisterModuleUninitializer(EventHandler handler)
     {
-        b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+        CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -523,8 +524,8 @@ internal partial class Module1
     {
         // Native startup reasons 0 and 1 are treated as unsafe for managed code; any other value
         // allows it.
-        uint num = __scrt_native_dllmain_reason;
-        if (num == 0 || num == 1)
+        uint reason = __scrt_native_dllmain_reason;
+        if (reason == 0 || reason == 1)
         {
             return false;
         }
@@ -580,36 +581,36 @@ internal partial class Module1
 
     internal static void ResetInitializedPerProcess()
     {
-        initializedPerProcess = b.Progress.NotStarted;
+        initializedPerProcess = CrtImplementationDetails.Progress.NotStarted;
     }
 
     internal static void ResetInitializedVtables()
     {
-        initializedVtables = b.Progress.NotStarted;
+        initializedVtables = CrtImplementationDetails.Progress.NotStarted;
     }
 
     internal static void ResetInitializedPerAppDomain()
     {
-        initializedPerAppDomain = b.Progress.NotStarted;
+        initializedPerAppDomain = CrtImplementationDetails.Progress.NotStarted;
     }
 
     internal static void ResetInitializedNative()
     {
-        initializedNative = b.Progress.NotStarted;
+        initializedNative = CrtImplementationDetails.Progress.NotStarted;
     }
 
     [SecuritySafeCritical]
-    internal static unsafe void InitializeDefaultAppDomain(b.LanguageSupport* self)
+    internal static unsafe void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* self)
     {
-        SetHandleTarget((bi*)self, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        SetHandleTarget((gcroot*)self, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
         js();
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void InitializeUninitializer(b.LanguageSupport* self)
+    internal static unsafe void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* self)
     {
-        SetHandleTarget((bi*)self, "The C++ module failed to load during registration for the unload events.\n");
+        SetHandleTarget((gcroot*)self, "The C++ module failed to load during registration for the unload events.\n");
         RegisterModuleUninitializer(DomainUnload);
     }
 
@@ -647,13 +648,13 @@ internal partial class Module1
         // arrive, and nothing runs unless initialization completed.
         if (initialized != 0 && Interlocked.Exchange(ref uninitialized, 1) == 0)
         {
-            // Only the last domain to leave brings fh to zero, and only that one runs the
-            // process-wide teardown in kj after its own domain exit callbacks.
-            bool flag = Interlocked.Decrement(ref fh) == 0;
+            // Only the last domain to leave brings domainCount to zero, and only that one runs the
+            // process-wide teardown in UninitializeProcess after its own domain exit callbacks.
+            bool lastDomain = Interlocked.Decrement(ref domainCount) == 0;
             UninitializeAppDomain();
-            if (flag)
+            if (lastDomain)
             {
-                kj();
+                UninitializeProcess();
             }
         }
     }
@@ -661,17 +662,17 @@ internal partial class Module1
     [SecurityCritical]
     [DebuggerStepThrough]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-    internal static unsafe void Cleanup(b.LanguageSupport* self, Exception innerException)
+    internal static unsafe void Cleanup(CrtImplementationDetails.LanguageSupport* self, Exception innerException)
     {
         try
         {
             // This mirrors DomainUnload: undo the reference taken in Initialize, and tear down
             // process state only when the count reaches zero.
-            bool flag = Interlocked.Decrement(ref fh) == 0;
+            bool lastDomain = Interlocked.Decrement(ref domainCount) == 0;
             UninitializeAppDomain();
-            if (flag)
+            if (lastDomain)
             {
-                kj();
+                UninitializeProcess();
             }
         }
         catch (Exception nestedException)
@@ -687,39 +688,39 @@ internal partial class Module1
     }
 
     [SecurityCritical]
-    internal static unsafe b.LanguageSupport* ConstructLanguageSupport(b.LanguageSupport* self)
+    internal static unsafe CrtImplementationDetails.LanguageSupport* ConstructLanguageSupport(CrtImplementationDetails.LanguageSupport* self)
     {
-        AllocHandle((bi*)self);
+        AllocHandle((gcroot*)self);
         return self;
     }
 
     [SecurityCritical]
-    internal static unsafe void DestructLanguageSupport(b.LanguageSupport* self)
+    internal static unsafe void DestructLanguageSupport(CrtImplementationDetails.LanguageSupport* self)
     {
-        FreeHandle((bi*)self);
+        FreeHandle((gcroot*)self);
     }
 
     [DebuggerStepThrough]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [SecurityCritical]
-    internal static unsafe void Initialize(b.LanguageSupport* self)
+    internal static unsafe void Initialize(CrtImplementationDetails.LanguageSupport* self)
     {
-        bool flag = false;
+        bool referenceTaken = false;
         RuntimeHelpers.PrepareConstrainedRegions();
         try
         {
-            SetHandleTarget((bi*)self, "The C++ module failed to load.\n");
+            SetHandleTarget((gcroot*)self, "The C++ module failed to load.\n");
             RuntimeHelpers.PrepareConstrainedRegions();
             // The increment sits in a finally block inside a constrained region so it cannot be
-            // interrupted between incrementing fh and setting flag; Cleanup then only undoes a
-            // reference that was actually taken.
+            // interrupted between incrementing domainCount and setting referenceTaken; Cleanup then
+            // only undoes a reference that was actually taken.
             try
             {
             }
             finally
             {
-                Interlocked.Increment(ref fh);
-                flag = true;
+                Interlocked.Increment(ref domainCount);
+                referenceTaken = true;
             }
             // The handle text is set to a generic message first, and each later stage overwrites
             // it, so a failure reports the last stage reached.
@@ -727,30 +728,30 @@ internal partial class Module1
         }
         catch (Exception innerException)
         {
-            // Cleanup runs only when fh was incremented, so the count never drops below what was
-            // added.
-            if (flag)
+            // Cleanup runs only when domainCount was incremented, so the count never drops below
+            // what was added.
+            if (referenceTaken)
             {
                 Cleanup(self, innerException);
             }
             // The message comes from the handle target, which reflects the stage that failed.
-            ThrowModuleLoadException(GetHandleTarget((bi*)self), innerException);
+            ThrowModuleLoadException(GetHandleTarget((gcroot*)self), innerException);
         }
         catch
         {
-            if (flag)
+            if (referenceTaken)
             {
                 Cleanup(self, null);
             }
-            ThrowModuleLoadException(GetHandleTarget((bi*)self), null);
+            ThrowModuleLoadException(GetHandleTarget((gcroot*)self), null);
         }
     }
 
     [SecuritySafeCritical]
-    internal static unsafe string GetHandleTarget(bi* self)
+    internal static unsafe string GetHandleTarget(gcroot* self)
     {
-        // The first eight bytes of the bi struct store a GCHandle as an integer; AllocHandle must
-        // have run before any get, set or free.
+        // The first eight bytes of the gcroot struct store a GCHandle as an integer; AllocHandle
+        // must have run before any get, set or free.
         IntPtr value = new IntPtr(*(long*)self);
         GCHandle gCHandle = (GCHandle)value;
         return (string)gCHandle.Target;
@@ -758,7 +759,7 @@ internal partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe bi* SetHandleTarget(bi* handle, string text)
+    internal static unsafe gcroot* SetHandleTarget(gcroot* handle, string text)
     {
         IntPtr value = new IntPtr(*(long*)handle);
         GCHandle gCHandle = (GCHandle)value;
@@ -768,7 +769,7 @@ internal partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void FreeHandle(bi* self)
+    internal static unsafe void FreeHandle(gcroot* self)
     {
         IntPtr value = new IntPtr(*(long*)self);
         GCHandle gCHandle = (GCHandle)value;
@@ -779,7 +780,7 @@ internal partial class Module1
 
     [SecuritySafeCritical]
     [DebuggerStepThrough]
-    internal static unsafe bi* AllocHandle(bi* self)
+    internal static unsafe gcroot* AllocHandle(gcroot* self)
     {
         // The handle starts with a null target; SetHandleTarget fills it in later.
         IntPtr value = (IntPtr)GCHandle.Alloc(null);
@@ -804,9 +805,9 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static unsafe void ConstructLock(object value)
     {
-        // The handle slot is cleared before kw stores the new lock object.
+        // The handle slot is cleared before SetLockObject stores the new lock object.
         lockHandle = null;
-        kw(value);
+        SetLockObject(value);
     }
 
     [SecurityCritical]
@@ -815,7 +816,7 @@ internal partial class Module1
     internal static bool IsLockInitialized()
     {
         int result;
-        if (kx() == null)
+        if (GetLockObject() == null)
         {
             result = 0;
         }
@@ -844,12 +845,12 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static void RemoveLockReference()
     {
-        // When the last reference is dropped, ky releases the lock object; calls must stay
-        // balanced with AddLockReference.
+        // When the last reference is dropped, ReleaseLockObject frees the lock object; calls must
+        // stay balanced with AddLockReference.
         lockRefCount--;
         if (lockRefCount == 0)
         {
-            ky();
+            ReleaseLockObject();
         }
     }
 
@@ -857,14 +858,14 @@ internal partial class Module1
     [SecurityCritical]
     internal static void EnterLock()
     {
-        Monitor.Enter(kx());
+        Monitor.Enter(GetLockObject());
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
     internal static void ExitLock()
     {
-        Monitor.Exit(kx());
+        Monitor.Exit(GetLockObject());
     }
 
     [DebuggerStepThrough]
@@ -928,9 +929,9 @@ internal partial class Module1
             IntPtr intPtr = Marshal.AllocHGlobal(256);
             // The table start is stored encoded with EncodePointer, so readers must decode it
             // before use; begin and end are equal, meaning the list starts empty.
-            fy = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
-            gc = fy;
-            fz = 32uL;
+            __onexitbegin_m = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+            __onexitend_m = __onexitbegin_m;
+            __exit_list_size_m = 32uL;
             // Returns 1 only when the lock was obtained; otherwise it returns 0 and the exit list
             // is left unset.
             result2 = 1;
@@ -958,7 +959,7 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static ModuleHandle GetThisModuleHandle()
     {
-        return typeof(b.ThisModule).Module.ModuleHandle;
+        return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
     }
 
     [SecurityCritical]
