@@ -463,7 +463,7 @@ internal partial class Module1
         {
             // A zero count yields a null pointer rather than a zero-length block, so callers must
             // not dereference the result when _Count is 0.
-            result = (void*)0L;
+            result = null;
         }
         return (std.ad*)result;
     }
@@ -475,7 +475,7 @@ internal partial class Module1
 
     internal static unsafe ulong MaxSize(std.ac* self)
     {
-        return 9223372036854775807uL;
+        return long.MaxValue;
     }
 
     internal static unsafe void DestroyBuffer(std.am._Bxty* self)
@@ -544,18 +544,9 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool NeedsInitialization()
     {
-        int result;
         // Initialization is needed when the first condition holds and fg is still false, or when
         // the second holds, fm is false and native startup has not begun.
-        if ((jo() && !fg) || (jp() && !fm && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized))
-        {
-            result = 1;
-        }
-        else
-        {
-            result = 0;
-        }
-        return (byte)result != 0;
+        return (jo() && !fg) || (jp() && !fm && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -815,16 +806,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsLockInitialized()
     {
-        int result;
-        if (GetLockObject() == null)
-        {
-            result = 0;
-        }
-        else
-        {
-            result = 1;
-        }
-        return (byte)result != 0;
+        return GetLockObject() != null;
     }
 
     [DebuggerStepThrough]
@@ -920,9 +902,8 @@ internal partial class Module1
     [SecurityCritical]
     internal static unsafe int _initatexit_m()
     {
-        bool result = true;
-        int result2 = 0;
-        if (AllocGlobalLock() == result)
+        int result = 0;
+        if (AllocGlobalLock())
         {
             // 256 bytes hold 32 eight-byte function pointers, which is why the list size is set to
             // 32.
@@ -934,17 +915,16 @@ internal partial class Module1
             __exit_list_size_m = 32uL;
             // Returns 1 only when the lock was obtained; otherwise it returns 0 and the exit list
             // is left unset.
-            result2 = 1;
+            result = 1;
         }
-        return result2;
+        return result;
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
     internal static unsafe int _initatexit_app_domain()
     {
-        bool result = true;
-        if (AllocGlobalLock() == result)
+        if (AllocGlobalLock())
         {
             IntPtr intPtr = Marshal.AllocHGlobal(256);
             __onexitbegin_app_domain = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
